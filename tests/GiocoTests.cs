@@ -98,19 +98,20 @@ public class GiocoTests : IDisposable
         Frame(Keys.Space);
         Assert.True(sfera.vivo);
         Assert.Equal(goku.direzione, sfera.direzione);
-        Assert.Equal(100 + Math.Cos(1) * 12.51, sfera.posizione.X, 3);
-        Assert.Equal(100 + Math.Sin(1) * 12.51, sfera.posizione.Y, 3);
+        Assert.Equal(100 + Math.Cos(1) * 12.51, sfera.posizione.X, 0.001);
+        Assert.Equal(100 + Math.Sin(1) * 12.51, sfera.posizione.Y, 0.001);
 
         // A second ball would start again from Goku at 12.5; this one keeps speeding up.
-        Frame(Keys.Space);
         Frame();
         Frame(Keys.Space);
         Assert.True(sfera.vivo);
-        Assert.Equal(12.54, sfera.velocità, 3);
+        Assert.Equal(12.53, sfera.velocità, 0.001);
 
         sfera.posizione = new Vector2(1399, 500);
         sfera.direzione = 0;
-        Frame();
+        Frame(Keys.Space);
+        Assert.False(sfera.vivo);
+        Frame(Keys.Space);
         Assert.False(sfera.vivo);
     }
 
@@ -125,8 +126,8 @@ public class GiocoTests : IDisposable
         {
             var (direzione, velocità) = prima[x];
             Assert.Equal((direzione, velocità), (Nemici[x].direzione, Nemici[x].velocità));
-            Assert.Equal(700 + Math.Cos(direzione) * velocità, Nemici[x].posizione.X, 3);
-            Assert.Equal(500 + Math.Sin(direzione) * velocità, Nemici[x].posizione.Y, 3);
+            Assert.Equal(700 + Math.Cos(direzione) * velocità, Nemici[x].posizione.X, 0.001);
+            Assert.Equal(500 + Math.Sin(direzione) * velocità, Nemici[x].posizione.Y, 0.001);
         }
 
         foreach (var nemico in Nemici)
