@@ -215,7 +215,7 @@ namespace Dragonball
                         if (collisione(cell[x], sfera))
                         {
                             sfera.vivo = false;
-                            if (cell[x].vite == 1)
+                            if (cell[x].vite > 1)
                             {
                                 cell[x].vite--;
                             }
@@ -231,7 +231,7 @@ namespace Dragonball
                         if (collisione(freezer[x], sfera))
                         {
                             sfera.vivo = false;
-                            if (freezer[x].vite == 1)
+                            if (freezer[x].vite > 1)
                             {
                                 freezer[x].vite--;
                             }
@@ -247,7 +247,7 @@ namespace Dragonball
                         if (collisione(majinbuu[x], sfera))
                         {
                             sfera.vivo = false;
-                            if (majinbuu[x].vite == 1)
+                            if (majinbuu[x].vite > 1)
                             {
                                 majinbuu[x].vite--;
                             }

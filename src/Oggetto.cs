@@ -17,8 +17,8 @@ namespace Dragonball
         public Color colore = Color.White;
         public bool vivo = false;
         /// <summary>
-        /// Update removes an enemy on a hit unless vite is exactly 1, so the default 2 dies at
-        /// once.
+        /// A hit takes one life while more than one is left and removes the enemy on its last, so
+        /// the default 2 takes two hits.
         /// </summary>
         public int vite = 2;
     }

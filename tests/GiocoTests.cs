@@ -158,4 +158,29 @@ public class GiocoTests : IDisposable
         Frame(Keys.Escape);
         Assert.True(uscito);
     }
+
+    [Fact]
+    public void ColpoTogliUnaVitaPoiAbbatte()
+    {
+        Parcheggia();
+        var sfera = Campo<Oggetto>("sfera");
+        void Colpisci(Oggetto nemico)
+        {
+            sfera.posizione = nemico.posizione;
+            sfera.velocità = 0;
+            sfera.vivo = true;
+            Frame();
+            Assert.False(sfera.vivo);
+        }
+        foreach (var campo in new[] { "cell", "freezer", "majinbuu" })
+        {
+            var nemico = Campo<Oggetto[]>(campo)[3];
+            nemico.posizione = new Vector2(700, 500);
+            Colpisci(nemico);
+            Assert.True(nemico.vivo);
+            Assert.Equal(1, nemico.vite);
+            Colpisci(nemico);
+            Assert.False(nemico.vivo);
+        }
+    }
 }
