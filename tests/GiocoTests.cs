@@ -62,7 +62,7 @@ public class GiocoTests : IDisposable
     }
 
     [Fact]
-    public void VoloAccelera_Gira_Frena_ERientraDalBordoOpposto()
+    public void VoloAcceleraGiraFrenaERientraDalBordoOpposto()
     {
         var goku = Campo<Oggetto>("goku");
         Frame(Keys.Up);
