@@ -21,7 +21,7 @@ namespace Dragonball
         Oggetto sfera = new Oggetto();
         Random random = new Random();
         KeyboardState tastiera = new KeyboardState();
-        KeyboardState tastiera2 = new KeyboardState();
+        KeyboardState tastieraPrecedente = new KeyboardState();
 
         public Game1()
         {
@@ -182,7 +182,7 @@ namespace Dragonball
 
             // Comparing with last frame's state fires once per press, so holding space does not
             // refire. Only one ball exists.
-            if (tastiera.IsKeyDown(Keys.Space) && tastiera2.IsKeyUp(Keys.Space))
+            if (tastiera.IsKeyDown(Keys.Space) && tastieraPrecedente.IsKeyUp(Keys.Space))
             {
                 if (sfera.vivo == false)
                 {
@@ -299,7 +299,7 @@ namespace Dragonball
 
             // This must come after the space check, so the next frame sees this frame's keys as
             // previous.
-            tastiera2 = tastiera;
+            tastieraPrecedente = tastiera;
             base.Update(gameTime);
         }
 
