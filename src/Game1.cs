@@ -109,28 +109,28 @@ namespace Dragonball
         /// </summary>
         public bool inSchermo(Oggetto forma)
         {
-            bool test = false;
+            bool rientrato = false;
             if (forma.posizione.X < 0)
             {
                 forma.posizione.X = graphics.PreferredBackBufferWidth;
-                test = true;
+                rientrato = true;
             }
             if (forma.posizione.X > graphics.PreferredBackBufferWidth)
             {
                 forma.posizione.X = 0;
-                test = true;
+                rientrato = true;
             }
             if (forma.posizione.Y < 0)
             {
                 forma.posizione.Y = graphics.PreferredBackBufferHeight;
-                test = true;
+                rientrato = true;
             }
             if (forma.posizione.Y > graphics.PreferredBackBufferHeight)
             {
                 forma.posizione.Y = 0;
-                test = true;
+                rientrato = true;
             }
-            return test;
+            return rientrato;
         }
         public bool collisione(Oggetto forma1, Oggetto forma2)
         {
