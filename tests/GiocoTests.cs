@@ -118,26 +118,27 @@ public class GiocoTests : IDisposable
     [Fact]
     public void NemiciTengonoRottaEVelocitàERientranoDalBordoOpposto()
     {
-        foreach (var nemico in Nemici)
+        var nemici = Nemici;
+        foreach (var nemico in nemici)
             nemico.posizione = new Vector2(700, 500);
-        var prima = Nemici.Select(nemico => (nemico.direzione, nemico.velocità)).ToArray();
+        var prima = nemici.Select(nemico => (nemico.direzione, nemico.velocità)).ToArray();
         Frame();
         for (int x = 0; x < 15; x++)
         {
             var (direzione, velocità) = prima[x];
-            Assert.Equal((direzione, velocità), (Nemici[x].direzione, Nemici[x].velocità));
-            Assert.Equal(700 + Math.Cos(direzione) * velocità, Nemici[x].posizione.X, 0.001);
-            Assert.Equal(500 + Math.Sin(direzione) * velocità, Nemici[x].posizione.Y, 0.001);
+            Assert.Equal((direzione, velocità), (nemici[x].direzione, nemici[x].velocità));
+            Assert.Equal(700 + Math.Cos(direzione) * velocità, nemici[x].posizione.X, 0.001);
+            Assert.Equal(500 + Math.Sin(direzione) * velocità, nemici[x].posizione.Y, 0.001);
         }
 
-        foreach (var nemico in Nemici)
+        foreach (var nemico in nemici)
         {
             nemico.posizione = new Vector2(1399, 1049);
             nemico.direzione = MathHelper.PiOver4;
             nemico.velocità = 10;
         }
         Frame();
-        Assert.All(Nemici, nemico => Assert.Equal(Vector2.Zero, nemico.posizione));
+        Assert.All(nemici, nemico => Assert.Equal(Vector2.Zero, nemico.posizione));
     }
 
     [Fact]
